@@ -1,10 +1,7 @@
 // A plain stand-in for the Unity engine and the Android activity with its ad SDKs, which can't run
-// here. It has only the members SDKManager calls and those the host's part needs: the host (the
-// example or a test) makes GameObjects, sends Start, Update and the Java side's callbacks by name,
-// and sets Time.deltaTime and Input.keyDown. Activity calls are printed; no ad shows.
+// here: only what SDKManager calls and what the host (the example or a test) needs to drive it.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 
@@ -50,10 +47,9 @@ namespace UnityEngine
             return component;
         }
 
-        /// <summary>Calls the method of that name, private too, on each component that has it.</summary>
         public void SendMessage(string methodName, object value = null)
         {
-            foreach (var component in _components.ToList())
+            foreach (var component in _components)
             {
                 Invoke(component, methodName, value);
             }
@@ -110,7 +106,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        /// <summary>The key the host set as down in this frame.</summary>
+        // The key the host set as down in this frame.
         public static KeyCode keyDown;
 
         public static bool GetKeyDown(KeyCode key) => key == keyDown;
@@ -118,7 +114,6 @@ namespace UnityEngine
 
     public static class Time
     {
-        /// <summary>Set by the host for each frame.</summary>
         public static float deltaTime;
     }
 
@@ -153,13 +148,13 @@ namespace UnityEngine
             JsonSerializer.Deserialize<T>(json, new JsonSerializerOptions { IncludeFields = true });
     }
 
-    /// <summary>The activity: each call is printed with its arguments.</summary>
+    // The activity: each call is printed with its arguments.
     public class AndroidJavaObject
     {
         public void Call(string methodName, params object[] args) =>
-            Console.WriteLine(methodName + "(" + string.Join(", ", args.Select(Format)) + ")");
+            Console.WriteLine(methodName + "(" + string.Join(", ", Array.ConvertAll(args, Format)) + ")");
 
-        /// <summary>Only getChannel is asked: the build channel, from CHANNEL, else default.</summary>
+        // Only getChannel is asked: the build channel, from CHANNEL, else default.
         public T Call<T>(string methodName, params object[] args)
         {
             Call(methodName, args);
