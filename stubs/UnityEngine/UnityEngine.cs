@@ -87,13 +87,14 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        Android
+        Android,
+        WindowsEditor
     }
 
     public static class Application
     {
-        // The stand-in is the Android player.
-        public static RuntimePlatform platform => RuntimePlatform.Android;
+        // The platform the host set: the Android player unless told otherwise.
+        public static RuntimePlatform platform = RuntimePlatform.Android;
 
         public static void Quit() => Console.WriteLine("Application.Quit(): the player quits");
     }
