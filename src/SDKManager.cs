@@ -51,8 +51,8 @@ public class SDKManager : MonoBehaviour
             return;
         }
 
-        // Outside Android _ao stays null, so any later call into it with a non-NONE SDK type
-        // fails.
+        // Outside Android _ao stays null: the channel reads as default and calls into the activity
+        // are skipped.
         if (Application.platform == RuntimePlatform.Android)
         {
             _ac = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
@@ -125,44 +125,44 @@ public class SDKManager : MonoBehaviour
         }
         if (Type == AdType.ShowBanner)
         {
-            _ao.Call("showBanner", param);
+            _ao?.Call("showBanner", param);
         }
         else if (Type == AdType.CloseBanner)
         {
-            _ao.Call("closeBanner", param);
+            _ao?.Call("closeBanner", param);
         }
         else if (Type == AdType.ShowNativeBanner)
         {
-            _ao.Call("showNativeBanner", param);
+            _ao?.Call("showNativeBanner", param);
         }
         else if (Type == AdType.CloseNativeBanner)
         {
-            _ao.Call("closeNativeBanner", param);
+            _ao?.Call("closeNativeBanner", param);
         }
         else if (Type == AdType.ShowInterstitialAd)
         {
-            _ao.Call("showInterstitialAd", param);
+            _ao?.Call("showInterstitialAd", param);
         }
         else if (Type == AdType.ShowReward)
         {
-            _ao.Call("showRewardVideo", param);
+            _ao?.Call("showRewardVideo", param);
         }
         else if (Type == AdType.ShowFullScreenVideo)
         {
-            _ao.Call("showFullVideo", param);
+            _ao?.Call("showFullVideo", param);
         }
         else if (Type == AdType.ShowNativeInterstitialAd)
         {
-            _ao.Call("showNativeInterstitialAd", param);
+            _ao?.Call("showNativeInterstitialAd", param);
         }
         else if (Type == AdType.ShowMultipleNativeInterstitialAd)
         {
-            _ao.Call("showMultipleNativeInterstitialAd", param);
+            _ao?.Call("showMultipleNativeInterstitialAd", param);
         }
         else if (Type == AdType.ShowSplashAd)
         {
             // The splash ad takes no slot number, so param is ignored here.
-            _ao.Call("showSplashAd");
+            _ao?.Call("showSplashAd");
         }
     }
 
@@ -231,17 +231,17 @@ public class SDKManager : MonoBehaviour
 
     private void TD_Event(string id, string des)
     {
-        _ao.Call("tdEvent", id, des);
+        _ao?.Call("tdEvent", id, des);
     }
 
     public void JumpAndroid(int type)
     {
-        _ao.Call("jump",type);
+        _ao?.Call("jump",type);
     }
     
     private string GetChannel()
     {
-        if (m_SDKType == SDKType.NONE)
+        if (m_SDKType == SDKType.NONE || _ao == null)
         {
             return "default";
         }
@@ -250,7 +250,7 @@ public class SDKManager : MonoBehaviour
 
     public void ShowToast(string msg)
     {
-        _ao.Call("showToast", msg);
+        _ao?.Call("showToast", msg);
     }
     
     /// <summary>
@@ -261,7 +261,7 @@ public class SDKManager : MonoBehaviour
     {
         if (_isQuitBySDK)
         {
-            _ao.Call("onQuitGame");
+            _ao?.Call("onQuitGame");
         }
         else
         {

@@ -21,6 +21,7 @@ public class SDKManagerTests
         SDKManager.Ins = null;
         Environment.SetEnvironmentVariable("CHANNEL", null);
         Input.keyDown = KeyCode.None;
+        Application.platform = RuntimePlatform.Android;
         Console.SetOut(_out);
     }
 
@@ -99,6 +100,21 @@ public class SDKManagerTests
         Set(sdk, "m_SDKType", SDKType.NONE);
         sdk.RequestAds(AdType.ShowBanner, 3);
         Assert.Equal(new[] { "OnAdShow------Type: ShowBanner Param: 3" }, Lines());
+    }
+
+    [Fact]
+    public void OutsideAndroid_StartAndRequestsCallNoActivity()
+    {
+        Environment.SetEnvironmentVariable("CHANNEL", "oppo");
+        Application.platform = RuntimePlatform.WindowsEditor;
+        var sdk = Added(SDKType.AD);
+        Set(sdk, "_isQuitBySDK", true);
+        sdk.gameObject.SendMessage("Start");
+        sdk.ShowReward(() => { });
+        sdk.JumpAndroid(2);
+        sdk.ShowToast("hi");
+        sdk.QuitByType();
+        Assert.Equal(new[] { "OnAdShow------Type: ShowReward Param: 101" }, Lines());
     }
 
     [Fact]
