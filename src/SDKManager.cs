@@ -119,50 +119,50 @@ public class SDKManager : MonoBehaviour
         {
             Debug.Log("OnAdShow------Type: " + Type.ToString() + " Param: " + param.ToString());
         }
-        if (m_SDKType != SDKType.AD)
+        if (m_SDKType != SDKType.AD || _ao == null)
         {
             return;
         }
         if (Type == AdType.ShowBanner)
         {
-            _ao?.Call("showBanner", param);
+            _ao.Call("showBanner", param);
         }
         else if (Type == AdType.CloseBanner)
         {
-            _ao?.Call("closeBanner", param);
+            _ao.Call("closeBanner", param);
         }
         else if (Type == AdType.ShowNativeBanner)
         {
-            _ao?.Call("showNativeBanner", param);
+            _ao.Call("showNativeBanner", param);
         }
         else if (Type == AdType.CloseNativeBanner)
         {
-            _ao?.Call("closeNativeBanner", param);
+            _ao.Call("closeNativeBanner", param);
         }
         else if (Type == AdType.ShowInterstitialAd)
         {
-            _ao?.Call("showInterstitialAd", param);
+            _ao.Call("showInterstitialAd", param);
         }
         else if (Type == AdType.ShowReward)
         {
-            _ao?.Call("showRewardVideo", param);
+            _ao.Call("showRewardVideo", param);
         }
         else if (Type == AdType.ShowFullScreenVideo)
         {
-            _ao?.Call("showFullVideo", param);
+            _ao.Call("showFullVideo", param);
         }
         else if (Type == AdType.ShowNativeInterstitialAd)
         {
-            _ao?.Call("showNativeInterstitialAd", param);
+            _ao.Call("showNativeInterstitialAd", param);
         }
         else if (Type == AdType.ShowMultipleNativeInterstitialAd)
         {
-            _ao?.Call("showMultipleNativeInterstitialAd", param);
+            _ao.Call("showMultipleNativeInterstitialAd", param);
         }
         else if (Type == AdType.ShowSplashAd)
         {
             // The splash ad takes no slot number, so param is ignored here.
-            _ao?.Call("showSplashAd");
+            _ao.Call("showSplashAd");
         }
     }
 
